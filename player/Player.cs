@@ -183,8 +183,11 @@ public static class Player
     {
         for (int i = 0; i < m_printers.Length; i++)
         {
+            if (m_shown[i])
+                continue;
+
             List<Transform> letters = Letters(i);
-            if (m_shown[i] || letters.Count == 0 || !letters[0].gameObject.activeSelf)
+            if (letters.Count == 0 || !letters[0].gameObject.activeSelf)
                 continue;
 
             m_shown[i] = true;
