@@ -224,12 +224,19 @@ public static class Player
             if (first == null)
                 continue;
 
-            // Letters turn about one axis only (z to scroll, y to flip), so one signed angle
-            // tells the turn of the quad.
-            Quaternion q = first.GetChild(0).rotation;
             Vector3 p = first.position;
-            Console.WriteLine($"  printer {i}: {shown} shown, first at ({p.x:F2}, {p.y:F2}, {p.z:F2}) angle {2f * Mathf.Atan2(q.y + q.z, q.w) * Mathf.Rad2Deg:F1}");
+            Console.WriteLine($"  printer {i}: {shown} shown, first at ({p.x:F2}, {p.y:F2}, {p.z:F2}) angle {Angle(first.GetChild(0).rotation):F1}");
         }
+    }
+
+
+    /// <summary>
+    /// The signed turn in degrees. Letters turn about one axis only (z to scroll, y to flip), so
+    /// one angle tells the turn.
+    /// </summary>
+    public static float Angle(Quaternion _q)
+    {
+        return 2f * Mathf.Atan2(_q.y + _q.z, _q.w) * Mathf.Rad2Deg;
     }
 
 

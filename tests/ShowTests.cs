@@ -45,15 +45,6 @@ public class ShowTests
     }
 
 
-    /// <summary>
-    /// The signed turn of a rotation about one axis, in degrees.
-    /// </summary>
-    private static float Angle(float _axisPart, float _w)
-    {
-        return 2f * MathF.Atan2(_axisPart, _w) * Mathf.Rad2Deg;
-    }
-
-
     [Fact]
     public void ShowRunsThroughToTheReload()
     {
@@ -153,7 +144,7 @@ public class ShowTests
             float wave = MathF.Sin(2f - i * 0.5f);
             Assert.Equal(i - 1f, letter.localPosition.x, 3);
             Assert.Equal(wave, letter.localPosition.y, 3);
-            Assert.Equal(wave * 10f, Angle(letter.localRotation.z, letter.localRotation.w), 2);
+            Assert.Equal(wave * 10f, Player.Angle(letter.localRotation), 2);
             heights[i] = letter.localPosition.y;
         }
         Assert.NotEqual(heights[0], heights[1], 2);
@@ -179,8 +170,7 @@ public class ShowTests
             Engine.Step(Player.FRAME_TIME);
             foreach (Transform letter in Player.Letters(2))
             {
-                Quaternion flip = letter.GetChild(0).localRotation;
-                Assert.InRange(Angle(flip.y, flip.w), -90.001f, 90.001f);
+                Assert.InRange(Player.Angle(letter.GetChild(0).localRotation), -90.001f, 90.001f);
             }
         }
 
