@@ -42,7 +42,7 @@ public class MoverFlipper : Mover
     private void Update()
     {
         // The clamp to ±90 stops the letter from turning past edge-on.
-        float angleRange = (Mathf.Cos(m_timer) + m_offset) * m_amplitude * -1f;
+        float angleRange = Mathf.Cos(m_timer + m_offset) * m_amplitude * -1f;
         float angle = Mathf.Clamp(angleRange, -90f, 90f);
 
         if (m_state == State.Great)

@@ -124,7 +124,7 @@ public class SetLetter : MonoBehaviour
 
 
         // meshFilter.mesh gives this object its own mesh copy, so UV edits do not change the other
-        // letters.
+        // letters. OnDestroy frees it.
         myMesh = meshFilter.mesh;
         // There are four entries, one per quad vertex.
         uvs = new List<Vector2>(4);
@@ -132,6 +132,15 @@ public class SetLetter : MonoBehaviour
         uvs.Add(Vector2.zero);
         uvs.Add(Vector2.zero);
         uvs.Add(Vector2.zero);
+    }
+
+
+    /// <summary>
+    /// The mesh copy is this letter's own, so it goes with the letter.
+    /// </summary>
+    private void OnDestroy()
+    {
+        Destroy(myMesh);
     }
 
 

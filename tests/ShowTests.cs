@@ -165,14 +165,22 @@ public class ShowTests
             Assert.Equal(0f, forward.x * away.z - forward.z * away.x, 4);
         }
 
+        // Each letter's phase is offset, so every letter swings both ways within two seconds.
+        List<Transform> letters = Player.Letters(2);
+        float[] least = new float[letters.Count], most = new float[letters.Count];
         for (int frame = 0; frame < 120; frame++)
         {
             Engine.Step(Player.FRAME_TIME);
-            foreach (Transform letter in Player.Letters(2))
+            for (int i = 0; i < letters.Count; i++)
             {
-                Assert.InRange(Player.Angle(letter.GetChild(0).localRotation), -90.001f, 90.001f);
+                float angle = Player.Angle(letters[i].GetChild(0).localRotation);
+                Assert.InRange(angle, -90.001f, 90.001f);
+                least[i] = Math.Min(least[i], angle);
+                most[i] = Math.Max(most[i], angle);
             }
         }
+        Assert.All(least, _a => Assert.True(_a < -10f));
+        Assert.All(most, _a => Assert.True(_a > 10f));
 
         PrinterAt(2).Hide();
         Run(() => Player.Letters(2).Count == 0, 0.5f);

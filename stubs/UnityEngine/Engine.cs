@@ -68,8 +68,9 @@ namespace UnityEngine
                     m_coroutines.Remove(coroutine);
             }
 
-            foreach (Object destroyed in m_toDestroy)
-                destroyed.Kill();
+            // What OnDestroy destroys goes in the same pass.
+            for (int i = 0; i < m_toDestroy.Count; i++)
+                m_toDestroy[i].Kill();
             m_toDestroy.Clear();
 
             Input.Reset(false);

@@ -225,7 +225,7 @@ namespace UnityEngine
 
 
     /// <summary>
-    /// A script. The engine calls its Awake, Start and Update by name, as Unity does.
+    /// A script. The engine calls its Awake, Start, Update and OnDestroy by name, as Unity does.
     /// </summary>
     public class MonoBehaviour : Component
     {
@@ -260,6 +260,14 @@ namespace UnityEngine
                 m_methods[key] = method = GetType().GetMethod(_name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
 
             method?.Invoke(this, null);
+        }
+
+
+        internal override void Kill()
+        {
+            base.Kill();
+            if (m_awoken)
+                Call("OnDestroy");
         }
     }
 
