@@ -97,7 +97,7 @@ public class Controller : MonoBehaviour
         {
             // Timeline uses indices 0 to 11, so m_printer needs at least 12 entries, each with a
             // Printer.
-            m_printerPrinters[i] = m_printer[i].GetComponent<Printer>() as Printer;
+            m_printerPrinters[i] = m_printer[i].GetComponent<Printer>();
         }
 
 

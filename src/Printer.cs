@@ -80,7 +80,7 @@ public class Printer : MonoBehaviour
             m_lettersGO[i] = go;
             go.SetActive(false);
 
-            Mover mover = inst.GetComponent<Mover>() as Mover;
+            Mover mover = inst.GetComponent<Mover>();
             // Letters without a Mover leave a null entry, which Hide skips, and they do not
             // advance the phase.
             if(mover)
